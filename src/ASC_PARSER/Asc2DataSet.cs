@@ -1,0 +1,537 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Globalization;
+using System.IO;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Windows.Forms;
+
+using DataProcessing;
+
+namespace ASC_PARSER
+{
+    /// <summary>
+    /// Reads one delimited log file into a DataSet named "File" holding a single table "Data",
+    /// whose first column is the path of the file the row came from.
+    /// </summary>
+    public class Asc2DataSet
+    {
+        private char[] _separators;
+        private FileEncoding _fileEncoding;
+        public enum FileEncoding { ASCII_ENCODING, UNICODE_ENCODING };
+
+        
+        /// <summary>
+        /// Each character of valueSeparators is a separate delimiter; the encoding picks ASCII or
+        /// UTF-16 when the file is opened.
+        /// </summary>
+        public Asc2DataSet(FileEncoding fileEncoding, string valueSeparators)
+        {
+            _fileEncoding = fileEncoding;
+            _separators = valueSeparators.ToCharArray();
+        }
+
+
+        /// <summary>
+        /// Splits on tabs that sit outside double quotes. Only text before the last tab of a line
+        /// becomes a value, so a trailing field without a following tab is dropped. The info
+        /// argument is not used here.
+        /// </summary>
+        public DataSet ConvertWithRegex(NumberFormatInfo info, string sLogFile, bool bTrimWhiteSpace, Dictionary<string, string> columnTypes)
+        {
+            if (!File.Exists(sLogFile))
+                return null;
+            if (_fileEncoding == FileEncoding.ASCII_ENCODING)
+                stream = new StreamReader(sLogFile, Encoding.ASCII);
+            else
+                stream = new StreamReader(sLogFile, Encoding.Unicode);
+
+            DataSet ds = new DataSet("File"); 
+            DataTable dt = ds.Tables.Add("Data"); 
+
+            // The table is new, so this always adds the source path column at index 0 and header
+            // columns start at index 1.
+            if (!dt.Columns.Contains("sourcefilepath"))
+                dt.Columns.Add("sourcefilepath", typeof(string));
+
+
+            
+            // The lookahead accepts a tab only when an even number of quotes follows it, which
+            // keeps tabs inside quoted fields from splitting them.
+            Regex tabsAndCRLF = new Regex("\\t(?=([^\"]*\"[^\"]*\")*(?![^\"]*\"))");
+
+            val = NextLine(stream);
+
+            Int32 last = 0;
+            string s;
+            
+            //First line contains column names
+            int column = 1;
+            foreach (Match m in tabsAndCRLF.Matches(val))
+            {
+                s = val.Substring(last, m.Index - last);
+                s = s.Trim('"');
+
+                if (bTrimWhiteSpace)
+                    s = s.Trim();
+
+                if (columnTypes != null)
+                {
+                    if (columnTypes.ContainsKey(s))
+                        dt.Columns.Add(s, Type.GetType(columnTypes[s]));
+                    else
+                        dt.Columns.Add(s, typeof(string));
+                }
+                else
+                    dt.Columns.Add(s, typeof(string));
+
+
+                last = m.Index + 1;
+                column++;
+            }
+
+            DataRow row;
+            val = NextLine(stream);            
+     
+            // The first empty line ends reading, so blank lines inside the file cut the import
+            // short.
+            while (val != "")
+            {
+                last = 0;
+                column = 1;
+                row = dt.NewRow();
+                row[0] = sLogFile;
+                
+                foreach (Match m in tabsAndCRLF.Matches(val))
+                {
+                    s = val.Substring(last, m.Index - last);
+                    s = s.Trim('"');
+
+                    if (bTrimWhiteSpace)
+                        s = s.Trim();                    
+
+                    // A line with more separators than there are headers throws here, because
+                    // column runs past the last column.
+                    row[column] = s;
+
+                    last = m.Index + 1;
+                    column++;                         
+                }
+                dt.Rows.Add(row);
+                val = NextLine(stream);                        
+            }
+
+            return ds;
+        }
+
+        /// <summary>
+        /// The reader and current line are static, so all instances share them, and calls on
+        /// different instances interfere.
+        /// </summary>
+        static StreamReader stream;
+        static string val;
+
+        /// <summary>
+        /// Splits each line on the separators and stores values under lower-cased, de-duplicated
+        /// header names. A row is kept only when it passes rangesToImport. With bAllConditionsTrue,
+        /// every range checked must match; otherwise one match is enough. An empty filter keeps
+        /// every row.
+        /// </summary>
+        public DataSet ConvertWithSplit(NumberFormatInfo info, string sLogFile, bool bTrimWhiteSpace, Dictionary<string, string> columnTypes, 
+                                        Dictionary<string, List<StringRange>> rangesToImport, bool bAllConditionsTrue)
+        {
+            if (!File.Exists(sLogFile))
+                return null;
+
+            int start = 0;
+            bool bEvaluateRow = true;
+            // Stays true while this method adds its own source path column, which pushes data
+            // values one column to the right.
+            bool bRenameAddedColumn = true;
+
+            try
+            {
+                if (_fileEncoding == FileEncoding.ASCII_ENCODING)
+                    stream = new StreamReader(sLogFile, Encoding.ASCII);
+                else
+                    stream = new StreamReader(sLogFile, Encoding.Unicode);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return null;
+            }
+            
+            DataSet ds = new DataSet("File");
+            DataTable dt = ds.Tables.Add("Data");            
+
+            val = NextLineSimple(stream);
+
+            string s;
+
+            // An empty first line gives a single empty header, and no data columns are then
+            // created.
+            string[] str = val.Split(_separators);
+          
+            List<string> lstHeaders = new List<string>();
+            getUniqueHeaders(str, ref lstHeaders);
+
+            if (!lstHeaders.Contains("sourcefilepath"))
+                dt.Columns.Add("sourcefilepath", typeof(string));
+            else
+                bRenameAddedColumn = false;
+
+            foreach (string str1 in lstHeaders)
+            {
+                if (str1.Length != 0)
+                {
+                    if (columnTypes != null)
+                    {
+                        if (columnTypes.ContainsKey(str1))
+                            dt.Columns.Add(str1, Type.GetType(columnTypes[str1]));
+                        else
+                            dt.Columns.Add(str1, typeof(string));
+                    }
+                    else
+                        dt.Columns.Add(str1, typeof(string));
+                }
+            }    
+
+            DataRow row;
+            val = NextLineSimple(stream);
+
+            Int64 nbDataRows = 0;
+
+            while (val != "")
+            {
+                if (bRenameAddedColumn)
+                    start = 1;
+                else
+                    start = 0;
+
+                row = dt.NewRow();
+                row[0] = sLogFile;
+                str = val.Split(_separators);
+
+                if (rangesToImport.Count == 0)
+                    bEvaluateRow = true;
+                else
+                    bEvaluateRow = false;
+
+                foreach (string str1 in str)
+                {
+                    s = str1.Trim('\r');
+                    // Fields that still contain a line break after trimming are skipped and do not
+                    // advance the column index.
+                    s = s.Trim('"');      
+
+                    if (s.Contains("\r") || s.Contains("\n"))
+                        continue;
+
+                    if (bTrimWhiteSpace)
+                        s = s.Trim();
+
+                    // Values are lower-cased before parsing and comparing, so string ranges must
+                    // be given in lower case to match.
+                    s = s.ToLower();
+
+                    if (s.Length == 0)
+                    {
+                        // The bound check applies only to empty values. A non-empty value past the
+                        // last column throws.
+                        if (start < lstHeaders.Count)
+                            row[start] = DBNull.Value;
+                    }
+                    else
+                    {
+                        Type type = dt.Columns[start].DataType;                        
+
+                        if (type == typeof(double))
+                        {
+                            double tmpDouble;
+
+                            // Plain TryParse uses the current culture while the store uses info,
+                            // so the two can disagree on the decimal separator. Values that do not
+                            // parse become NaN instead of throwing.
+                            if (double.TryParse(s, out tmpDouble))
+                                row[start] = Convert.ChangeType(s, type, info);
+                            else
+                                row[start] = Double.NaN;
+                        }
+                        else
+                            row[start] = Convert.ChangeType(s, type, info);
+
+
+                        string colName = dt.Columns[start].ColumnName;
+                        if (rangesToImport.ContainsKey(colName))
+                        {
+                            foreach (StringRange range in rangesToImport[colName])
+                            {
+                                if (Type.GetTypeCode(type) == TypeCode.String)
+                                {
+                                    // With both bounds set, a range matches on the numeric part of
+                                    // the value. For Range1 "a10" and Range2 "a20", the value
+                                    // "a15" passes. Convert.ToInt32 throws if a part has no
+                                    // digits.
+                                    if (range.Range1 != "" && range.Range2 != "")
+                                    {
+                                        string str2, str3, str4, str5, str6, str7;
+
+                                        Common.ExtractAlphaAndNumeric(range.Range1, out str2, out str3);
+                                        Common.ExtractAlphaAndNumeric(range.Range2, out str4, out str5);
+
+                                        Common.ExtractAlphaAndNumeric(Convert.ToString(row[start]), out str6, out str7);
+
+                                        Int32 digits = Convert.ToInt32(str3);
+                                        Int32 digits2 = Convert.ToInt32(str5);
+                                        Int32 digits3 = Convert.ToInt32(str7);
+
+                                        if (digits3 >= digits && digits3 <= digits2)
+                                        {
+                                            bEvaluateRow = true;
+
+                                            // Under all-conditions mode, one match does not settle
+                                            // the row, so the next range is checked. In
+                                            // any-condition mode, a match ends the check.
+                                            if (bAllConditionsTrue)
+                                                continue;
+                                            else
+                                                break;
+                                        }
+                                        else 
+                                        {
+                                            if (bAllConditionsTrue)
+                                            {
+                                                bEvaluateRow = false;
+                                                break;
+                                            }                                            
+                                        }
+                                    }
+                                    else if (Convert.ToString(row[start]) == range.Range1)
+                                    {
+                                        bEvaluateRow = true;
+
+                                        if (bAllConditionsTrue)
+                                            continue;
+                                        else
+                                            break;
+                                    }
+                                    else if (bAllConditionsTrue)
+                                    {
+                                        bEvaluateRow = false;
+                                        break;
+                                    }
+                                }
+
+                                if (Type.GetTypeCode(type) == TypeCode.Double)
+                                {
+                                    // Both bounds are inclusive. A NaN cell fails every
+                                    // comparison, so under any-condition mode it never turns the
+                                    // row on.
+                                    if (Convert.ToDouble(row[start]) >= Convert.ToDouble(range.Range1) && Convert.ToDouble(row[start]) <= Convert.ToDouble(range.Range2))
+                                    {
+                                        bEvaluateRow = true;
+
+                                        if (bAllConditionsTrue)
+                                            continue;
+                                        else
+                                            break;
+                                    }
+                                    else if (bAllConditionsTrue)
+                                    {
+                                        bEvaluateRow = false;
+                                        break;
+                                    }
+                                }
+                            }
+                        }
+                    }
+
+                    start++;
+
+                    // In all-conditions mode, the first failed column stops parsing the rest of
+                    // the line.
+                    if (bAllConditionsTrue && !bEvaluateRow)
+                        break;
+                }
+
+                if (bEvaluateRow)
+                {
+                    dt.Rows.Add(row);
+                    nbDataRows++;
+                }
+                else
+                {
+                    // The row was never added, so Delete discards it and changes no table.
+                    row.Delete();
+                }
+
+                val = NextLineSimple(stream);
+            }
+
+            return ds;
+        }
+
+
+        /// <summary>
+        /// Reads one line. One leading CR or LF is skipped, so CRLF endings work. Square brackets
+        /// become double quotes, so bracketed fields can be unquoted like quoted ones. Returns ""
+        /// at end of file and on an empty line.
+        /// </summary>
+        private static string NextLine(StreamReader stream)
+        {
+            string s = "";
+            int i;
+
+            i = stream.Read();
+
+            // Only one line-break character is skipped, so a second one in a row gives an empty
+            // line, which callers treat as the end of the data.
+            if ((i == 10) || (i == 13))
+                i = stream.Read();
+
+            while ((i != 10) && (i != 13) && (i != -1))
+            {
+                if (i == 91)
+                    i = 34;
+
+                if (i == 93)
+                    i = 34;
+
+                // Concatenating one character at a time costs quadratic time on long lines.
+                s = s + (char)i;
+                i = stream.Read();
+            }
+
+            return s;
+        }
+
+        /// <summary>
+        /// Same as NextLine, but without turning brackets into quotes.
+        /// </summary>
+        private static string NextLineSimple(StreamReader stream)
+        {
+            int i = stream.Read();
+            string s = "";
+
+            if ((i == 10) || (i == 13))
+                i = stream.Read();
+
+            while ((i != 10) && (i != 13) && (i != -1))
+            {
+                s = s + (char)i;
+                i = stream.Read();
+            }
+
+            return s;
+        }		
+
+
+        /// <summary>
+        /// Loads the whole file as strings into a table named "Header". This overload always reads
+        /// as ASCII, whatever encoding was chosen.
+        /// </summary>
+        public DataSet getUniqueHeaders(string filePath)
+        {
+            if (!File.Exists(filePath))
+                return null;
+
+            stream = new StreamReader(filePath, Encoding.ASCII);
+
+            DataSet ds = new DataSet("File"); 
+            DataTable dt = ds.Tables.Add("Header"); 
+
+            val = NextLine(stream);
+            int column;
+            string[] str = val.Split(_separators);
+
+            string s;
+            foreach (string str1 in str)
+            {
+                s = str1.Trim('"');
+                s = s.Trim('\r');
+                // Duplicate header names throw, because DataTable column names must be unique
+                // without regard to case.
+                dt.Columns.Add(s, typeof(string));
+            }
+
+            DataRow row;
+            val = NextLine(stream);
+
+            while (val != "")
+            {
+                column = 0;
+                row = dt.NewRow();
+                str = val.Split(_separators);
+
+                string s1;
+                foreach (string str1 in str)
+                {
+                    s1 = str1.Trim('"');
+                    s1 = s1.Trim('\r');
+
+                    row[column] = s1;
+                    column++;
+                }
+                dt.Rows.Add(row);
+                val = NextLine(stream);
+            }
+
+            return ds;
+        }
+        
+        
+        /// <summary>
+        /// Adds the lower-cased first-line headers to the caller's list. Names already in the list
+        /// are left out, so calling this for several files builds their union.
+        /// </summary>
+        public void getUniqueHeaders(string filePath, ref List<string> headers)
+        {
+            if (!File.Exists(filePath))
+                return;
+
+            if (_fileEncoding == FileEncoding.ASCII_ENCODING)
+                stream = new StreamReader(filePath, Encoding.ASCII);
+            else
+                stream = new StreamReader(filePath, Encoding.Unicode);
+
+            val = NextLine(stream);
+            
+            string[] str = val.Split(_separators);
+
+            string s;
+            foreach (string str1 in str)
+            {
+                s = str1.Trim('"');
+                s = s.Trim('\r');
+                s = s.ToLower();
+
+                if (!headers.Contains(s))
+                    headers.Add(s);
+            }
+
+            stream.Close();
+        }        
+
+        /// <summary>
+        /// Empty names are dropped here. Callers that index row values by position then shift left
+        /// past any empty header.
+        /// </summary>
+        private void getUniqueHeaders(string[] values, ref List<string> uniqueHeaders)
+        {
+            string s;
+            
+            foreach (string s1 in values)
+            {
+                s = s1.Trim('\r');
+                s = s.Trim('"');
+                s = s.Trim();
+                s = s.ToLower();
+
+                if((s.Length != 0) && !uniqueHeaders.Contains(s))
+                    uniqueHeaders.Add(s);
+            }
+        }
+    }
+}
