@@ -214,7 +214,9 @@ namespace ASC_PARSER
                 row[0] = sLogFile;
                 str = val.Split(_separators);
 
-                if (rangesToImport.Count == 0)
+                // Under all-conditions mode a row stands until a range fails, so the unfiltered
+                // columns read before the filtered ones do not stop it.
+                if (rangesToImport.Count == 0 || bAllConditionsTrue)
                     bEvaluateRow = true;
                 else
                     bEvaluateRow = false;

@@ -1474,7 +1474,7 @@ namespace DataProcessing
             {
                 foreach (Series serie in chart.Series)
                 {
-                    if (serie.ChartArea == chartAreaName)
+                    if (area.Name == chartAreaName && serie.ChartArea == chartAreaName)
                     {
                         retVar.Add(serie);
                     }
