@@ -253,10 +253,9 @@ namespace ASC_PARSER
                         {
                             double tmpDouble;
 
-                            // Plain TryParse uses the current culture while the store uses info,
-                            // so the two can disagree on the decimal separator. Values that do not
-                            // parse become NaN instead of throwing.
-                            if (double.TryParse(s, out tmpDouble))
+                            // The check and the store both use info. Values that do not parse
+                            // become NaN instead of throwing.
+                            if (double.TryParse(s, NumberStyles.Float | NumberStyles.AllowThousands, info, out tmpDouble))
                                 row[start] = Convert.ChangeType(s, type, info);
                             else
                                 row[start] = Double.NaN;
@@ -431,15 +430,17 @@ namespace ASC_PARSER
 
 
         /// <summary>
-        /// Loads the whole file as strings into a table named "Header". This overload always reads
-        /// as ASCII, whatever encoding was chosen.
+        /// Loads the whole file as strings into a table named "Header".
         /// </summary>
         public DataSet getUniqueHeaders(string filePath)
         {
             if (!File.Exists(filePath))
                 return null;
 
-            stream = new StreamReader(filePath, Encoding.ASCII);
+            if (_fileEncoding == FileEncoding.ASCII_ENCODING)
+                stream = new StreamReader(filePath, Encoding.ASCII);
+            else
+                stream = new StreamReader(filePath, Encoding.Unicode);
 
             DataSet ds = new DataSet("File"); 
             DataTable dt = ds.Tables.Add("Header"); 

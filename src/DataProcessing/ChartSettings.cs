@@ -13,6 +13,7 @@ namespace DataProcessing
     /// Wraps a dictionary so XmlSerializer can write it as a list of key/value pairs, since
     /// IDictionary cannot be serialized directly.
     /// </summary>
+    [Serializable]
     public class XMLSerializableDictionary<K, V>
     {
         private Collection<KeyAndValue> _list;
@@ -80,6 +81,7 @@ namespace DataProcessing
             return this.KeysAndValues.ToDictionary(key => key.Key, value => value.Value);
         }
 
+        [Serializable]
         public class KeyAndValue
         {
             public K Key

@@ -84,8 +84,7 @@ namespace DataProcessing
                 }
                 catch (Exception ex)
                 {
-                    // Rows[1] needs at least two rows in that table's "Data".
-                    string message = ex.Message + "\nFile is " + importedDataSets[importedDataSets.Count - 1].Tables["Data"].Rows[1]["sourcefilepath"].ToString();
+                    string message = ex.Message + "\nFile is " + importedDataSets[i].Tables["Data"].Rows[0]["sourcefilepath"].ToString();
                     MessageBox.Show(message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return false;
                 }

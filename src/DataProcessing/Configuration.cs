@@ -9,7 +9,7 @@ namespace DataProcessing
     /// the same key names, so renaming a key breaks existing saved files.
     /// </summary>
     [Serializable]
-    public class Configuration
+    public class Configuration : ISerializable
     {
         public XMLSerializableDictionary<string, List<StringRange>> _importFilterParams = new XMLSerializableDictionary<string, List<StringRange>>();
         /// <summary>
@@ -63,11 +63,11 @@ namespace DataProcessing
             _subTotalsParams = (List<NewColumn>)info.GetValue("subTotalsParams", _subTotalsParams.GetType());
 
             _bDispatchDataByKey = (bool)info.GetValue("bDispatchDataByKey", _bDispatchDataByKey.GetType());
-            _dispatchDataKey = (string)info.GetValue("dispatchDataKey", _dispatchDataKey.GetType());
-            _dispatchDataKey2 = (string)info.GetValue("dispatchDataKey2", _dispatchDataKey2.GetType());
-            _dispatchDataKey3 = (string)info.GetValue("dispatchDataKey3", _dispatchDataKey3.GetType());
-            _dispatchDataKey4 = (string)info.GetValue("dispatchDataKey4", _dispatchDataKey4.GetType());
-            _dispatchDataKey5 = (string)info.GetValue("dispatchDataKey5", _dispatchDataKey5.GetType());
+            _dispatchDataKey = (string)info.GetValue("dispatchDataKey", typeof(string));
+            _dispatchDataKey2 = (string)info.GetValue("dispatchDataKey2", typeof(string));
+            _dispatchDataKey3 = (string)info.GetValue("dispatchDataKey3", typeof(string));
+            _dispatchDataKey4 = (string)info.GetValue("dispatchDataKey4", typeof(string));
+            _dispatchDataKey5 = (string)info.GetValue("dispatchDataKey5", typeof(string));
 
             _chartsWindows = (XMLSerializableDictionary<string, ChartWindow>)info.GetValue("chartsWindows", _chartsWindows.GetType());
             _chartsSettings = (List<ChartSettings>)info.GetValue("chartsSettings", _chartsSettings.GetType());
@@ -101,10 +101,7 @@ namespace DataProcessing
             info.AddValue("dispatchDataKey4", _dispatchDataKey4);
             info.AddValue("dispatchDataKey5", _dispatchDataKey5);
 
-            // The "chartsWindows" key is given the chart settings list. Loading casts it to
-            // XMLSerializableDictionary<string, ChartWindow>, so that cast fails on data written
-            // here.
-            info.AddValue("chartsWindows", _chartsSettings);
+            info.AddValue("chartsWindows", _chartsWindows);
             info.AddValue("chartsSettings", _chartsSettings);
         }
 

@@ -57,6 +57,24 @@ public class ParserTests
     }
 
     [Fact]
+    public void ConvertWithSplitParsesDoublesWithInfoUnderAnotherCulture()
+    {
+        CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+        Thread.CurrentThread.CurrentCulture = new CultureInfo("fr-FR");
+        try
+        {
+            DataTable data = TestFiles.Import("v\n3.5\nabc\n", new Dictionary<string, string> { { "v", "System.Double" } }).Tables["Data"];
+
+            Assert.Equal(3.5, data.Rows[0]["v"]);
+            Assert.True(double.IsNaN((double)data.Rows[1]["v"]));
+        }
+        finally
+        {
+            Thread.CurrentThread.CurrentCulture = culture;
+        }
+    }
+
+    [Fact]
     public void GetUniqueHeadersReadsTheWholeFileAsStrings()
     {
         string path = TestFiles.Write("A;B\n1;[x]\n2;y\n");
@@ -66,6 +84,17 @@ public class ParserTests
         Assert.Equal(new[] { "A", "B" }, header.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
         Assert.Equal(new object[] { "1", "x" }, header.Rows[0].ItemArray);
         Assert.Equal(2, header.Rows.Count);
+    }
+
+    [Fact]
+    public void GetUniqueHeadersHonoursTheUnicodeEncoding()
+    {
+        string path = TestFiles.Write("Température;Zone\n21;Nord\n", new UnicodeEncoding(false, false));
+
+        DataTable header = new Asc2DataSet(Asc2DataSet.FileEncoding.UNICODE_ENCODING, ";").getUniqueHeaders(path).Tables["Header"];
+
+        Assert.Equal(new[] { "Température", "Zone" }, header.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+        Assert.Equal(new object[] { "21", "Nord" }, header.Rows[0].ItemArray);
     }
 
     [Fact]
