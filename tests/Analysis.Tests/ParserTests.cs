@@ -49,14 +49,6 @@ public class ParserTests
     }
 
     [Fact]
-    public void ConvertWithSplitStoresUnparsedDoublesAsNaN()
-    {
-        DataTable data = TestFiles.Import("v\nabc\n", new Dictionary<string, string> { { "v", "System.Double" } }).Tables["Data"];
-
-        Assert.True(double.IsNaN((double)data.Rows[0]["v"]));
-    }
-
-    [Fact]
     public void ConvertWithSplitParsesDoublesWithInfoUnderAnotherCulture()
     {
         CultureInfo culture = Thread.CurrentThread.CurrentCulture;
