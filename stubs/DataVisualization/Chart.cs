@@ -207,7 +207,16 @@ namespace System.Windows.Forms.DataVisualization.Charting
         internal static double ToDouble(object value)
         {
             double result;
-            return double.TryParse(Convert.ToString(value, CultureInfo.InvariantCulture), NumberStyles.Float, CultureInfo.InvariantCulture, out result) ? result : 0;
+            if (value is string)
+                return double.TryParse((string)value, NumberStyles.Float, CultureInfo.InvariantCulture, out result) ? result : 0;
+            try
+            {
+                return Convert.ToDouble(value, CultureInfo.InvariantCulture);
+            }
+            catch (InvalidCastException)
+            {
+                return 0;
+            }
         }
     }
 
