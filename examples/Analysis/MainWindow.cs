@@ -1,16 +1,15 @@
 using System.Collections.Generic;
 using System.Data;
 using System.Windows.Forms;
-using System.Windows.Forms.DataVisualization.Charting;
 using DataProcessing;
 
 namespace Analysis
 {
     /// <summary>
-    /// The caller's main window: the tabs and grids of the tables, a chart and a statistics list.
-    /// It is the EventInterface that addSubTotal is handed.
+    /// The caller's main window: the tabs and grids of the tables above the chart and statistics
+    /// list of a chart window. It is the EventInterface that addSubTotal is handed.
     /// </summary>
-    public class MainWindow : Form, EventInterface
+    public class MainWindow : PreviewChartForm, EventInterface
     {
         public event Common.onRowSelection RowSelectionEvent;
         public event Common.onEndRowSelection EndRowSelectionEvent;
@@ -26,23 +25,10 @@ namespace Analysis
             TableTabs = new TabControl();
             TableTabs.Dock = DockStyle.Top;
             TableTabs.Height = 300;
-
-            ChartDisplay = new Chart();
-            ChartDisplay.ChartAreas.Add(new ChartArea("ChartArea1"));
-            ChartDisplay.Legends.Add(new Legend("Legend1"));
-            ChartDisplay.Dock = DockStyle.Fill;
-
-            StatisticListView = new ListView();
-            StatisticListView.Dock = DockStyle.Bottom;
-
-            Controls.Add(ChartDisplay);
-            Controls.Add(StatisticListView);
             Controls.Add(TableTabs);
         }
 
         public TabControl TableTabs { get; private set; }
-        public Chart ChartDisplay { get; private set; }
-        public ListView StatisticListView { get; private set; }
 
         /// <summary>
         /// A "Final" tab with its grid, then a tab and a grid per sub-total table.
