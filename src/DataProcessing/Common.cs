@@ -1362,7 +1362,7 @@ namespace DataProcessing
                 chart.Series[currentSerieName].Points.DataBindXY(xValuesObject, yValuesObject);
 
                 // The error bar series takes three Y values per point: centre, lower and upper.
-                Series errorBarSeries = new Series("Error Bars");
+                Series errorBarSeries = new Series("Error Bars-" + seriesName);
                 chart.Series.Add(errorBarSeries);
                 errorBarSeries.ChartType = SeriesChartType.ErrorBar;
                 errorBarSeries.YValuesPerPoint = 3;

@@ -110,23 +110,28 @@ public class ChartTests
     }
 
     [Fact]
-    public void ErrorBarsSpanTheIntervalTimesTheErrorValue()
+    public void ErrorBarsSpanTheIntervalTimesTheErrorValueForEachSeries()
     {
         var chart = NewChart();
         DataSet subTotals = Data("SubTotals1",
-            new object[] { "AVERAGE", "", 2.0, 20.0, null }, new object[] { "AVERAGE", "", 1.0, 10.0, null },
-            new object[] { "ERRORBAR", "", 1.0, 0.5, null }, new object[] { "ERRORBAR", "", 2.0, 1.0, null });
+            new object[] { "AVERAGE", "a", 2.0, 20.0, null }, new object[] { "AVERAGE", "a", 1.0, 10.0, null },
+            new object[] { "ERRORBAR", "a", 1.0, 0.5, null }, new object[] { "ERRORBAR", "a", 2.0, 1.0, null },
+            new object[] { "AVERAGE", "b", 1.0, 30.0, null }, new object[] { "ERRORBAR", "b", 1.0, 2.0, null });
         ChartSettings settings = Settings("Main Window", "region", "AVERAGE");
         settings.DataTableName = "SubTotals1";
         settings.ChartType = SeriesChartType.ErrorBar;
+        settings.Group2 = "sample";
+        settings.SelectedGroup2.Add("Any value");
         settings.ErrorBarGroup = "region";
         settings.ErrorBarSelectedGroup.Add("ERRORBAR");
 
         Draw(chart, subTotals, settings);
 
-        Assert.Equal("1:10 2:20", Points(chart.Series["value-AVERAGE"]));
-        Assert.Equal("1:10/9/11 2:20/18/22", Points(chart.Series["Error Bars"]));
-        Assert.Equal(3, chart.Series["Error Bars"].YValuesPerPoint);
+        Assert.Equal("1:10 2:20", Points(chart.Series["value-AVERAGE-a"]));
+        Assert.Equal("1:10/9/11 2:20/18/22", Points(chart.Series["Error Bars-AVERAGE-a"]));
+        Assert.Equal("1:30", Points(chart.Series["value-AVERAGE-b"]));
+        Assert.Equal("1:30/26/34", Points(chart.Series["Error Bars-AVERAGE-b"]));
+        Assert.Equal(3, chart.Series["Error Bars-AVERAGE-b"].YValuesPerPoint);
     }
 
     [Fact]
