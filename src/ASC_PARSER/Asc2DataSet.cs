@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
@@ -34,9 +35,9 @@ namespace ASC_PARSER
 
 
         /// <summary>
-        /// Splits on tabs that sit outside double quotes. Only text before the last tab of a line
-        /// becomes a value, so a trailing field without a following tab is dropped. The info
-        /// argument is not used here.
+        /// Splits on tabs that sit outside double quotes. A line's last field is read whether or not
+        /// a tab follows it, and fields past the last header are left out. The info argument is not
+        /// used here.
         /// </summary>
         public DataSet ConvertWithRegex(NumberFormatInfo info, string sLogFile, bool bTrimWhiteSpace, Dictionary<string, string> columnTypes)
         {
@@ -47,6 +48,8 @@ namespace ASC_PARSER
             else
                 stream = new StreamReader(sLogFile, Encoding.Unicode);
 
+            try
+            {
             DataSet ds = new DataSet("File"); 
             DataTable dt = ds.Tables.Add("Data"); 
 
@@ -62,6 +65,9 @@ namespace ASC_PARSER
             Regex tabsAndCRLF = new Regex("\\t(?=([^\"]*\"[^\"]*\")*(?![^\"]*\"))");
 
             val = NextLine(stream);
+            // A tab is added after a last field that has none, so the split below reads it too.
+            if (val.Length != 0 && !val.EndsWith("\t"))
+                val += "\t";
 
             Int32 last = 0;
             string s;
@@ -94,10 +100,11 @@ namespace ASC_PARSER
             DataRow row;
             val = NextLine(stream);            
      
-            // The first empty line ends reading, so blank lines inside the file cut the import
-            // short.
+            // NextLine skips blank lines, so only the end of the file ends reading.
             while (val != "")
             {
+                if (!val.EndsWith("\t"))
+                    val += "\t";
                 last = 0;
                 column = 1;
                 row = dt.NewRow();
@@ -111,9 +118,9 @@ namespace ASC_PARSER
                     if (bTrimWhiteSpace)
                         s = s.Trim();                    
 
-                    // A line with more separators than there are headers throws here, because
-                    // column runs past the last column.
-                    row[column] = s;
+                    // Fields past the last header column have no column and are left out.
+                    if (column < dt.Columns.Count)
+                        row[column] = s;
 
                     last = m.Index + 1;
                     column++;                         
@@ -123,6 +130,11 @@ namespace ASC_PARSER
             }
 
             return ds;
+            }
+            finally
+            {
+                stream.Close();
+            }
         }
 
         /// <summary>
@@ -163,6 +175,8 @@ namespace ASC_PARSER
                 return null;
             }
             
+            try
+            {
             DataSet ds = new DataSet("File");
             DataTable dt = ds.Tables.Add("Data");            
 
@@ -170,12 +184,19 @@ namespace ASC_PARSER
 
             string s;
 
-            // An empty first line gives a single empty header, and no data columns are then
-            // created.
+            // An empty file gives a single empty header, and no data columns are then created.
             string[] str = val.Split(_separators);
           
             List<string> lstHeaders = new List<string>();
             getUniqueHeaders(str, ref lstHeaders);
+
+            // The positions of the header fields that name a column, in column order: a field
+            // under an empty or repeated name, or past the last header, is left out of each line
+            // below, so the other values stay under their own columns.
+            List<int> headerFields = new List<int>();
+            for (int k = 0; k < str.Length; k++)
+                if (headerFields.Count < lstHeaders.Count && str[k].Trim('\r').Trim('"').Trim().ToLower() == lstHeaders[headerFields.Count])
+                    headerFields.Add(k);
 
             if (!lstHeaders.Contains("sourcefilepath"))
                 dt.Columns.Add("sourcefilepath", typeof(string));
@@ -213,6 +234,7 @@ namespace ASC_PARSER
                 row = dt.NewRow();
                 row[0] = sLogFile;
                 str = val.Split(_separators);
+                str = headerFields.Where(k => k < str.Length).Select(k => str[k]).ToArray();
 
                 // Under all-conditions mode a row stands until a range fails, so the unfiltered
                 // columns read before the filtered ones do not stop it.
@@ -240,8 +262,7 @@ namespace ASC_PARSER
 
                     if (s.Length == 0)
                     {
-                        // The bound check applies only to empty values. A non-empty value past the
-                        // last column throws.
+                        // The bound check applies only to empty values.
                         if (start < lstHeaders.Count)
                             row[start] = DBNull.Value;
                     }
@@ -273,8 +294,8 @@ namespace ASC_PARSER
                                 {
                                     // With both bounds set, a range matches on the numeric part of
                                     // the value. For Range1 "a10" and Range2 "a20", the value
-                                    // "a15" passes. Convert.ToInt32 throws if a part has no
-                                    // digits.
+                                    // "a15" passes. A value without digits does not match.
+                                    // Convert.ToInt32 throws if a bound has no digits.
                                     if (range.Range1 != "" && range.Range2 != "")
                                     {
                                         string str2, str3, str4, str5, str6, str7;
@@ -286,9 +307,9 @@ namespace ASC_PARSER
 
                                         Int32 digits = Convert.ToInt32(str3);
                                         Int32 digits2 = Convert.ToInt32(str5);
-                                        Int32 digits3 = Convert.ToInt32(str7);
+                                        Int32 digits3;
 
-                                        if (digits3 >= digits && digits3 <= digits2)
+                                        if (Int32.TryParse(str7, out digits3) && digits3 >= digits && digits3 <= digits2)
                                         {
                                             bEvaluateRow = true;
 
@@ -372,13 +393,18 @@ namespace ASC_PARSER
             }
 
             return ds;
+            }
+            finally
+            {
+                stream.Close();
+            }
         }
 
 
         /// <summary>
-        /// Reads one line. One leading CR or LF is skipped, so CRLF endings work. Square brackets
-        /// become double quotes, so bracketed fields can be unquoted like quoted ones. Returns ""
-        /// at end of file and on an empty line.
+        /// Reads one line. Leading CR and LF characters are skipped, so CRLF endings and blank lines
+        /// are passed over. Square brackets become double quotes, so bracketed fields can be
+        /// unquoted like quoted ones. Returns "" at end of file.
         /// </summary>
         private static string NextLine(StreamReader stream)
         {
@@ -387,9 +413,9 @@ namespace ASC_PARSER
 
             i = stream.Read();
 
-            // Only one line-break character is skipped, so a second one in a row gives an empty
-            // line, which callers treat as the end of the data.
-            if ((i == 10) || (i == 13))
+            // Every line-break character is skipped, so an empty line never reaches the callers,
+            // which treat "" as the end of the data.
+            while ((i == 10) || (i == 13))
                 i = stream.Read();
 
             while ((i != 10) && (i != 13) && (i != -1))
@@ -416,7 +442,7 @@ namespace ASC_PARSER
             int i = stream.Read();
             string s = "";
 
-            if ((i == 10) || (i == 13))
+            while ((i == 10) || (i == 13))
                 i = stream.Read();
 
             while ((i != 10) && (i != 13) && (i != -1))
@@ -474,13 +500,15 @@ namespace ASC_PARSER
                     s1 = str1.Trim('"');
                     s1 = s1.Trim('\r');
 
-                    row[column] = s1;
+                    if (column < dt.Columns.Count)
+                        row[column] = s1;
                     column++;
                 }
                 dt.Rows.Add(row);
                 val = NextLine(stream);
             }
 
+            stream.Close();
             return ds;
         }
         
@@ -518,8 +546,8 @@ namespace ASC_PARSER
         }        
 
         /// <summary>
-        /// Empty names are dropped here. Callers that index row values by position then shift left
-        /// past any empty header.
+        /// Empty and repeated names are dropped here, so callers that place row values by position
+        /// must leave out the fields under those names.
         /// </summary>
         private void getUniqueHeaders(string[] values, ref List<string> uniqueHeaders)
         {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
@@ -15,19 +16,22 @@ public class ParserTests
     [Fact]
     public void ConvertWithRegexKeepsQuotedTabsAndUnbracketsFields()
     {
-        string path = TestFiles.Write("id\tnote\tunit\tvalue\t\n7\t\"a\tb\"\t[mm]\t2.5\t\n");
+        string path = TestFiles.Write("id\tnote\tunit\tvalue\t\n7\t\"a\tb\"\t[mm]\t2.5\r\n\r\n8\tc\td\t1\textra\t\n");
         var types = new Dictionary<string, string> { { "id", "System.Int32" }, { "value", "System.Double" } };
 
         DataTable data = new Asc2DataSet(Asc2DataSet.FileEncoding.ASCII_ENCODING, "\t").ConvertWithRegex(Invariant, path, true, types).Tables["Data"];
+        File.AppendAllText(path, "");
 
         Assert.Equal(new[] { "sourcefilepath", "id", "note", "unit", "value" }, data.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
         Assert.Equal(typeof(double), data.Columns["value"].DataType);
-        Assert.Equal(new object[] { path, 7, "a\tb", "mm", 2.5 }, data.Rows.Cast<DataRow>().Single().ItemArray);
+        Assert.Equal(new object[] { path, 7, "a\tb", "mm", 2.5 }, data.Rows[0].ItemArray);
+        Assert.Equal(new object[] { path, 8, "c", "d", 1.0 }, data.Rows[1].ItemArray);
+        Assert.Equal(2, data.Rows.Count);
     }
 
     static List<string> ImportRuns(bool allConditions)
     {
-        string path = TestFiles.Write("Run;Sample,Value;RUN\nr1;A15,3.5;\nr2;a25,2;\nr3;a12,9;\nr4;a30,abc;\n");
+        string path = TestFiles.Write("Run;;Sample,Value;RUN\r\nr1;x;A15,3.5;r9\r\n\r\nr2;;a25,2;\r\nr3;y;a12,9;;extra\r\nr4;;a30,abc;\r\nr5;;x,2;\r\n");
         var types = new Dictionary<string, string> { { "value", "System.Double" } };
         var ranges = new Dictionary<string, List<StringRange>>
         {
@@ -35,6 +39,7 @@ public class ParserTests
             { "value", new List<StringRange> { new StringRange("1", "5") } },
         };
         DataTable data = new Asc2DataSet(Asc2DataSet.FileEncoding.ASCII_ENCODING, ";,").ConvertWithSplit(Invariant, path, true, types, ranges, allConditions).Tables["Data"];
+        File.AppendAllText(path, "");
 
         Assert.Equal(new[] { "sourcefilepath", "run", "sample", "value" }, data.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
         Assert.Equal(3.5, data.Rows[0]["value"]);
@@ -45,7 +50,7 @@ public class ParserTests
     public void ConvertWithSplitFiltersRowsOnAllOrAnyCondition()
     {
         Assert.Equal(new[] { "r1" }, ImportRuns(true));
-        Assert.Equal(new[] { "r1", "r2", "r3" }, ImportRuns(false));
+        Assert.Equal(new[] { "r1", "r2", "r3", "r5" }, ImportRuns(false));
     }
 
     [Fact]
@@ -69,9 +74,10 @@ public class ParserTests
     [Fact]
     public void GetUniqueHeadersReadsTheWholeFileAsStrings()
     {
-        string path = TestFiles.Write("A;B\n1;[x]\n2;y\n");
+        string path = TestFiles.Write("A;B\n1;[x]\n2;y;z\n");
 
         DataTable header = new Asc2DataSet(Asc2DataSet.FileEncoding.ASCII_ENCODING, ";").getUniqueHeaders(path).Tables["Header"];
+        File.AppendAllText(path, "");
 
         Assert.Equal(new[] { "A", "B" }, header.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
         Assert.Equal(new object[] { "1", "x" }, header.Rows[0].ItemArray);
