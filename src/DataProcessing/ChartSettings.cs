@@ -269,7 +269,18 @@ namespace DataProcessing
         public string DataToPlot { get; set; }
         public string XValues { get; set; }
         public List<string> SelectedXValues { get; set; }
+        [XmlIgnore]
         public XMLSerializableDictionary<string, System.Drawing.Color> SeriesColor { get; set; }
+        /// <summary>
+        /// SeriesColor as text, such as "Red" or "128, 255, 0, 0", for XmlSerializer, which writes
+        /// no member of a Color.
+        /// </summary>
+        [XmlElement("SeriesColor")]
+        public XMLSerializableDictionary<string, string> SeriesColorText
+        {
+            get { return SeriesColor == null ? null : new XMLSerializableDictionary<string, string>(SeriesColor.ToDictionary().ToDictionary(entry => entry.Key, entry => new ColorConverter().ConvertToInvariantString(entry.Value))); }
+            set { SeriesColor = value == null ? null : new XMLSerializableDictionary<string, Color>(value.ToDictionary().ToDictionary(entry => entry.Key, entry => (Color)new ColorConverter().ConvertFromInvariantString(entry.Value))); }
+        }
         public bool AutoYScale { get; set; }
         public double YMinimum { get; set; }
         public double YMaximum { get; set; }

@@ -490,17 +490,16 @@ namespace DataProcessing
                                                         foreach (string value5 in filter5Values)
                                                         {
                                                             // Values are wrapped in single quotes for
-                                                            // DataTable.Select. A value that itself holds a
-                                                            // quote makes Select throw, and that group is
-                                                            // skipped by the catch below.
-                                                            temp = filter1 + " = '" + value1 + "' AND " + filter2 + " = '" + value2 + "' AND " + filter3 + " = '" + value3 + "' AND " + filter4 + " = '" + value4 + "' AND " + filter5 + " = '" + value5 + "'";
+                                                            // DataTable.Select, so a quote inside a value
+                                                            // is doubled.
+                                                            temp = filter1 + " = '" + value1.Replace("'", "''") + "' AND " + filter2 + " = '" + value2.Replace("'", "''") + "' AND " + filter3 + " = '" + value3.Replace("'", "''") + "' AND " + filter4 + " = '" + value4.Replace("'", "''") + "' AND " + filter5 + " = '" + value5.Replace("'", "''") + "'";
                                                             selections.Add(temp);
                                                             fiveUplets.Add(new FiveUplet(filter1, filter2, filter3, filter4, filter5, value1, value2, value3, value4, value5));
                                                         }
                                                     }
                                                     else
                                                     {
-                                                        temp = filter1 + " = '" + value1 + "' AND " + filter2 + " = '" + value2 + "' AND " + filter3 + " = '" + value3 + "' AND " + filter4 + " = '" + value4 + "'";
+                                                        temp = filter1 + " = '" + value1.Replace("'", "''") + "' AND " + filter2 + " = '" + value2.Replace("'", "''") + "' AND " + filter3 + " = '" + value3.Replace("'", "''") + "' AND " + filter4 + " = '" + value4.Replace("'", "''") + "'";
                                                         selections.Add(temp);
                                                         fiveUplets.Add(new FiveUplet(filter1, filter2, filter3, filter4, "", value1, value2, value3, value4, ""));
                                                     }
@@ -508,7 +507,7 @@ namespace DataProcessing
                                             }
                                             else
                                             {
-                                                temp = filter1 + " = '" + value1 + "' AND " + filter2 + " = '" + value2 + "' AND " + filter3 + " = '" + value3 + "'";
+                                                temp = filter1 + " = '" + value1.Replace("'", "''") + "' AND " + filter2 + " = '" + value2.Replace("'", "''") + "' AND " + filter3 + " = '" + value3.Replace("'", "''") + "'";
                                                 selections.Add(temp);
                                                 fiveUplets.Add(new FiveUplet(filter1, filter2, filter3, "", "", value1, value2, value3, "", ""));
                                             }
@@ -516,7 +515,7 @@ namespace DataProcessing
                                     }
                                     else
                                     {
-                                        temp = filter1 + " = '" + value1 + "' AND " + filter2 + " = '" + value2 + "'";
+                                        temp = filter1 + " = '" + value1.Replace("'", "''") + "' AND " + filter2 + " = '" + value2.Replace("'", "''") + "'";
                                         selections.Add(temp);
                                         // Unused levels get "" names and values.
                                         // subTotalsRowSelectionEvent skips any level with an empty
@@ -527,7 +526,7 @@ namespace DataProcessing
                             }
                             else
                             {
-                                temp = filter1 + " = '" + value1 + "'";
+                                temp = filter1 + " = '" + value1.Replace("'", "''") + "'";
                                 selections.Add(temp);
                                 fiveUplets.Add(new FiveUplet(filter1, "", "", "", "", value1, "", "", "", ""));
                             }
@@ -715,8 +714,8 @@ namespace DataProcessing
         /// <summary>
         /// Makes a running total over the group's rows. For every non-empty cell, it clones
         /// newDataRow, sets accumulateFilter to the matching combination, and stores the total so
-        /// far. For example, cells 2, 3 and 5 give rows holding 2, 5 and 10. Rows are matched to
-        /// accumulateCombinations by position, so rows must not outnumber the combinations.
+        /// far. For example, cells 2, 3 and 5 give rows holding 2, 5 and 10. Each running-total row
+        /// keeps the accumulateFilter value of the row it comes from.
         /// </summary>
         public static void processAccumulateSubTotals(ref string[] subTotalsColumns, ref DataRow[] rows, ref DataRow newDataRow, string accumulateFilter, List<string> accumulateCombinations, out List<DataRow> accumulateRows)
         {
@@ -738,7 +737,8 @@ namespace DataProcessing
                         // ItemArray copies the group keys and the sub-total name into the clone
                         // before the accumulated fields are overwritten.
                         row.ItemArray = newDataRow.ItemArray;
-                        row[accumulateFilter] = accumulateCombinations[Convert.ToInt32(i)];
+                        if (accumulateFilter != "")
+                            row[accumulateFilter] = rows[i][accumulateFilter];
                         row[subTotalsColumns[j]] = subTotals[j];
                         accumulateRows.Add(row);
                     }
@@ -832,8 +832,8 @@ namespace DataProcessing
         }
 
         /// <summary>
-        /// The largest value per column. Every cell is parsed, so an empty cell throws, and
-        /// selectData then drops the whole group. An empty group would give -Infinity.
+        /// The largest value per column. Empty cells are skipped, and a column without a value
+        /// gives -Infinity.
         /// </summary>
         public static void processMaxSubTotals(ref string[] subTotalsColumns, ref DataRow[] rows, ref DataRow newDataRow)
         {
@@ -848,10 +848,10 @@ namespace DataProcessing
             {
                 for (int j = 0; j < subTotalsColumns.Length; j++)
                 {
-                    double currentValue = Convert.ToDouble(rows[i][subTotalsColumns[j]].ToString());
-                    if (currentValue > subTotals[j])
+                    string xRef = rows[i][subTotalsColumns[j]].ToString();
+                    if (xRef != "" && Convert.ToDouble(xRef) > subTotals[j])
                     {
-                        subTotals[j] = currentValue;
+                        subTotals[j] = Convert.ToDouble(xRef);
                     }
                 }
             }
@@ -863,8 +863,8 @@ namespace DataProcessing
         }
 
         /// <summary>
-        /// The smallest value per column, with the same parsing rule as the maximum. An empty group
-        /// would give +Infinity.
+        /// The smallest value per column, with the same rule for empty cells as the maximum. A
+        /// column without a value gives +Infinity.
         /// </summary>
         public static void processMinSubTotals(ref string[] subTotalsColumns, ref DataRow[] rows, ref DataRow newDataRow)
         {
@@ -879,10 +879,10 @@ namespace DataProcessing
             {
                 for (int j = 0; j < subTotalsColumns.Length; j++)
                 {
-                    double currentValue = Convert.ToDouble(rows[i][subTotalsColumns[j]].ToString());
-                    if (currentValue < subTotals[j])
+                    string xRef = rows[i][subTotalsColumns[j]].ToString();
+                    if (xRef != "" && Convert.ToDouble(xRef) < subTotals[j])
                     {
-                        subTotals[j] = currentValue;
+                        subTotals[j] = Convert.ToDouble(xRef);
                     }
                 }
             }
@@ -1005,8 +1005,8 @@ namespace DataProcessing
 
         /// <summary>
         /// Quartile by linear interpolation at the 1-based position q / 4 * (n - 1) + 1, taken in
-        /// the order rows arrive. Groups with fewer than 4 rows get -1 as a marker. If either
-        /// neighbour is empty or NaN, the column stays 0.
+        /// ascending order of each column, where empty and NaN cells come first. Groups with fewer
+        /// than 4 rows get -1 as a marker. If either neighbour is empty or NaN, the column stays 0.
         /// </summary>
         public static void processQuartileSubTotals(ref string[] subTotalsColumns, ref DataRow[] rows, ref DataRow newDataRow, int quartileNumber)
         {
@@ -1022,17 +1022,19 @@ namespace DataProcessing
             else
             {
                 // For example, with n = 8 and q = 1, the position is 0.25 * 7 + 1 = 2.75. That
-                // gives a = 2 and termB = 0.75, so the result is rows[1] + 0.75 * (rows[2] -
-                // rows[1]). With n >= 4, a stays at most n - 1, so rows[a] is within range.
+                // gives a = 2 and termB = 0.75, so the result is sorted[1] + 0.75 * (sorted[2] -
+                // sorted[1]). With n >= 4, a stays at most n - 1, so sorted[a] is within range.
                 double sum = quartileNumber / 4.0 * (rows.LongLength - 1) + 1;
                 int a = (int)sum;
                 double termB = sum - a;
                 for (int j = 0; j < subTotalsColumns.Length; j++)
                 {
-                    string xRef = rows[a - 1][subTotalsColumns[j]].ToString();
+                    string column = subTotalsColumns[j];
+                    DataRow[] sorted = rows.OrderBy(r => r[column].ToString() == "" ? Double.NaN : Convert.ToDouble(r[column].ToString())).ToArray();
+                    string xRef = sorted[a - 1][column].ToString();
                     if (xRef != "" && xRef != Double.NaN.ToString())
                     {
-                        string yRef = rows[a][subTotalsColumns[j]].ToString();
+                        string yRef = sorted[a][column].ToString();
                         if (yRef != "" && yRef != Double.NaN.ToString())
                         {
                             double x = Convert.ToDouble(xRef);
@@ -1202,14 +1204,14 @@ namespace DataProcessing
             {
                 seriesName = Path.GetFileName(currentValue1);
             }
-            string selectedGroup1 = chartSettings.Group1 + " = '" + currentValue1 + "'";
+            string selectedGroup1 = chartSettings.Group1 + " = '" + currentValue1.Replace("'", "''") + "'";
             string errorBarSelection = "";
             if (chartSettings.ChartType == SeriesChartType.ErrorBar)
             {
                 // Error bar values come from rows of the ErrorBarGroup in place of Group1. The
                 // deeper group conditions are appended in the same way as for the main selection,
                 // so both row sets line up.
-                errorBarSelection = chartSettings.ErrorBarGroup + " = '" + chartSettings.ErrorBarSelectedGroup[0] + "'";
+                errorBarSelection = chartSettings.ErrorBarGroup + " = '" + chartSettings.ErrorBarSelectedGroup[0].Replace("'", "''") + "'";
             }
 
             if (currentValue2 != "")
@@ -1221,8 +1223,8 @@ namespace DataProcessing
                     seriesName += "-" + Path.GetFileName(currentValue2);
                 }
                 else { seriesName += "-" + currentValue2; }
-                selectedGroup1 += " AND " + chartSettings.Group2 + " = '" + currentValue2 + "'";
-                errorBarSelection += " AND " + chartSettings.Group2 + " = '" + currentValue2 + "'";
+                selectedGroup1 += " AND " + chartSettings.Group2 + " = '" + currentValue2.Replace("'", "''") + "'";
+                errorBarSelection += " AND " + chartSettings.Group2 + " = '" + currentValue2.Replace("'", "''") + "'";
 
                 if (currentValue3 != "")
                 {
@@ -1233,8 +1235,8 @@ namespace DataProcessing
                         seriesName += "-" + Path.GetFileName(currentValue3);
                     }
                     else { seriesName += "-" + currentValue3; }
-                    selectedGroup1 += " AND " + chartSettings.Group3 + " = '" + currentValue3 + "'";
-                    errorBarSelection += " AND " + chartSettings.Group3 + " = '" + currentValue3 + "'";
+                    selectedGroup1 += " AND " + chartSettings.Group3 + " = '" + currentValue3.Replace("'", "''") + "'";
+                    errorBarSelection += " AND " + chartSettings.Group3 + " = '" + currentValue3.Replace("'", "''") + "'";
 
                     if (currentValue4 != "")
                     {
@@ -1245,8 +1247,8 @@ namespace DataProcessing
                             seriesName += "-" + Path.GetFileName(currentValue4);
                         }
                         else { seriesName += "-" + currentValue4; }
-                        selectedGroup1 += " AND " + chartSettings.Group4 + " = '" + currentValue4 + "'";
-                        errorBarSelection += " AND " + chartSettings.Group4 + " = '" + currentValue4 + "'";
+                        selectedGroup1 += " AND " + chartSettings.Group4 + " = '" + currentValue4.Replace("'", "''") + "'";
+                        errorBarSelection += " AND " + chartSettings.Group4 + " = '" + currentValue4.Replace("'", "''") + "'";
 
                         if (currentValue5 != "")
                         {
@@ -1257,16 +1259,15 @@ namespace DataProcessing
                                 seriesName += "-" + Path.GetFileName(currentValue5);
                             }
                             else { seriesName += "-" + currentValue5; }
-                            selectedGroup1 += " AND " + chartSettings.Group5 + " = '" + currentValue5 + "'";
-                            errorBarSelection += " AND " + chartSettings.Group5 + " = '" + currentValue5 + "'";
+                            selectedGroup1 += " AND " + chartSettings.Group5 + " = '" + currentValue5.Replace("'", "''") + "'";
+                            errorBarSelection += " AND " + chartSettings.Group5 + " = '" + currentValue5.Replace("'", "''") + "'";
                         }
                     }
                 }
             }
 
-            // This is a substring test, so an X column whose name occurs inside a group name is
-            // not appended as a sort key.
-            if (!groupByFilter.Contains(chartSettings.XValues))
+            // X is appended as the last sort key unless it is already one of the group columns.
+            if (!groupByFilter.Split(',').Contains(chartSettings.XValues))
             {
                 groupByFilter += "," + chartSettings.XValues;
             }
@@ -1274,7 +1275,7 @@ namespace DataProcessing
 
             if (chartSettings.ChartType == SeriesChartType.ErrorBar)
             {
-                if (!errorBarGroupByFilter.Contains(chartSettings.XValues))
+                if (!errorBarGroupByFilter.Split(',').Contains(chartSettings.XValues))
                 {
                     errorBarGroupByFilter += "," + chartSettings.XValues;
                 }

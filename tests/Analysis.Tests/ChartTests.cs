@@ -25,7 +25,7 @@ public class ChartTests
 
     static readonly DataSet Final = Data("Final",
         new object[] { "n", "s1", 2.0, 20.0, 1.0 }, new object[] { "n", "s1", 1.0, 10.0, 2.0 }, new object[] { "s", "s1", 1.0, 30.0, 3.0 },
-        new object[] { "n", "s2", 1.0, 40.0, 4.0 }, new object[] { "e", "s2", 1.0, 50.0, 5.0 });
+        new object[] { "n", "s2", 1.0, 40.0, 4.0 }, new object[] { "e", "s2", 1.0, 50.0, 5.0 }, new object[] { "o'k", "s3", 1.0, 60.0, 6.0 });
 
     static Chart NewChart()
     {
@@ -60,7 +60,7 @@ public class ChartTests
         var chart = NewChart();
         ChartSettings settings = Settings("Main Window", "region", "Any value");
         settings.Group2 = "sample";
-        settings.SelectedGroup2.Add("s1");
+        settings.SelectedGroup2.AddRange(new[] { "s1", "s3" });
         settings.AutoYScale = false;
         settings.YMinimum = 5;
         settings.YMaximum = 60;
@@ -68,7 +68,7 @@ public class ChartTests
 
         Draw(chart, Final, settings);
 
-        Assert.Equal(new[] { "value-n-s1", "value-s-s1" }, chart.Series.Select(s => s.Name));
+        Assert.Equal(new[] { "value-n-s1", "value-s-s1", "value-o'k-s3" }, chart.Series.Select(s => s.Name));
         Assert.Equal("1:10 2:20", Points(chart.Series["value-n-s1"]));
         Assert.Equal("1:30", Points(chart.Series["value-s-s1"]));
         Assert.Equal(Color.Red, chart.Series["value-n-s1"].Color);

@@ -94,7 +94,7 @@ public class CommonTests
     public void SubTotalMethodsComputeOneRowPerGroup()
     {
         var dataSet = new DataSet();
-        dataSet.Tables.Add(Table("Final", "region,value", new[] { 2, 4, 4, 4, 5, 5, 7, 9 }.Select(v => R("n", (double)v)).Concat(new[] { R("s", 1.0), R("s", 3.0) }).ToArray()));
+        dataSet.Tables.Add(Table("Final", "region,value", new[] { 5, 9, 2, 4, 7, 4, 5, 4 }.Select(v => R("n", (double)v)).Concat(new[] { R("s", 1.0), R("s", DBNull.Value), R("s", 3.0), R("o'k", 6.0) }).ToArray()));
         string[] methods = { "SUM", "NUMBER", "AVERAGE", "MAX", "MIN", "SD", "ERRORBAR", "FIRSTQUARTILE", "THIRDQUARTILE" };
 
         AddSubTotals(dataSet, methods.Select(m => SubTotal(m, "Final", "region")).ToArray());
@@ -113,20 +113,22 @@ public class CommonTests
         Assert.Equal(5.5, value("THIRDQUARTILE", "n"));
         Assert.Equal(-1, value("THIRDQUARTILE", "s"));
         Assert.Equal(2, value("AVERAGE", "s"));
+        Assert.Equal(new[] { 3.0, 1.0 }, new[] { value("MAX", "s"), value("MIN", "s") });
+        Assert.Equal(6, value("SUM", "o''k"));
     }
 
     [Fact]
     public void SubTotalsOfSubTotalsAccumulateRunningTotals()
     {
         var dataSet = new DataSet();
-        dataSet.Tables.Add(Table("Final", "region,run,value", R("n", 1.0, 2.0), R("n", 2.0, 1.0), R("n", 2.0, 2.0), R("n", 3.0, 5.0), R("s", 1.0, 4.0)));
+        dataSet.Tables.Add(Table("Final", "region,run,value", R("n", 1.0, 2.0), R("n", 2.0, 1.0), R("n", 2.0, 2.0), R("n", 3.0, 5.0), R("s", 2.0, 4.0)));
 
         AddSubTotals(dataSet, SubTotal("SUM", "Final", "region, run"));
         AddSubTotals(dataSet, SubTotal("ACCUMULATE", "SubTotals1", "region, run"));
 
         DataTable accumulated = dataSet.Tables["SubTotals2"];
         Assert.Equal(new[] { "SubTotalName2", "region", "run", "value" }, accumulated.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
-        Assert.Equal(new[] { "ACCUMULATE n 1 2", "ACCUMULATE n 2 5", "ACCUMULATE n 3 10", "ACCUMULATE s 1 4" }, accumulated.Rows.Cast<DataRow>().Select(r => string.Join(" ", r.ItemArray)));
+        Assert.Equal(new[] { "ACCUMULATE n 1 2", "ACCUMULATE n 2 5", "ACCUMULATE n 3 10", "ACCUMULATE s 2 4" }, accumulated.Rows.Cast<DataRow>().Select(r => string.Join(" ", r.ItemArray)));
     }
 
     [Fact]

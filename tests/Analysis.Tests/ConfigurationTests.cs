@@ -79,6 +79,7 @@ public class ConfigurationTests
         Assert.Equal(xml, Xml(loaded));
         Assert.Equal("a20", loaded._importFilterParams.ToDictionary()["sample"][0].Range2);
         Assert.Equal(new Rectangle(1, 2, 3, 4), loaded._chartsWindows.ToDictionary()["Preview"].WindowRectangle);
+        Assert.Equal(Color.Red, loaded._chartsSettings[0].SeriesColor.ToDictionary()["value-n"]);
         Assert.Equal(2, loadedDatabases.Count());
         Assert.Equal(databasesXml, Xml(loadedDatabases));
         Assert.Contains("localhost", databasesXml);
