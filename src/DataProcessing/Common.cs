@@ -849,9 +849,12 @@ namespace DataProcessing
                 for (int j = 0; j < subTotalsColumns.Length; j++)
                 {
                     string xRef = rows[i][subTotalsColumns[j]].ToString();
-                    if (xRef != "" && Convert.ToDouble(xRef) > subTotals[j])
+                    if (xRef == "")
+                        continue;
+                    double currentValue = Convert.ToDouble(xRef);
+                    if (currentValue > subTotals[j])
                     {
-                        subTotals[j] = Convert.ToDouble(xRef);
+                        subTotals[j] = currentValue;
                     }
                 }
             }
@@ -880,9 +883,12 @@ namespace DataProcessing
                 for (int j = 0; j < subTotalsColumns.Length; j++)
                 {
                     string xRef = rows[i][subTotalsColumns[j]].ToString();
-                    if (xRef != "" && Convert.ToDouble(xRef) < subTotals[j])
+                    if (xRef == "")
+                        continue;
+                    double currentValue = Convert.ToDouble(xRef);
+                    if (currentValue < subTotals[j])
                     {
-                        subTotals[j] = Convert.ToDouble(xRef);
+                        subTotals[j] = currentValue;
                     }
                 }
             }
