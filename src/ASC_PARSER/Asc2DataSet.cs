@@ -62,7 +62,7 @@ namespace ASC_PARSER
             
             // The lookahead accepts a tab only when an even number of quotes follows it, which
             // keeps tabs inside quoted fields from splitting them.
-            Regex tabsAndCRLF = new Regex("\\t(?=([^\"]*\"[^\"]*\")*(?![^\"]*\"))");
+            Regex tabsOutsideQuotes = new Regex("\\t(?=([^\"]*\"[^\"]*\")*(?![^\"]*\"))");
 
             val = NextLine(stream);
             // A tab is added after a last field that has none, so the split below reads it too.
@@ -74,7 +74,7 @@ namespace ASC_PARSER
             
             //First line contains column names
             int column = 1;
-            foreach (Match m in tabsAndCRLF.Matches(val))
+            foreach (Match m in tabsOutsideQuotes.Matches(val))
             {
                 s = val.Substring(last, m.Index - last);
                 s = s.Trim('"');
@@ -110,7 +110,7 @@ namespace ASC_PARSER
                 row = dt.NewRow();
                 row[0] = sLogFile;
                 
-                foreach (Match m in tabsAndCRLF.Matches(val))
+                foreach (Match m in tabsOutsideQuotes.Matches(val))
                 {
                     s = val.Substring(last, m.Index - last);
                     s = s.Trim('"');
@@ -156,11 +156,11 @@ namespace ASC_PARSER
             if (!File.Exists(sLogFile))
                 return null;
 
-            int start = 0;
+            int column = 0;
             bool bEvaluateRow = true;
             // Stays true while this method adds its own source path column, which pushes data
             // values one column to the right.
-            bool bRenameAddedColumn = true;
+            bool bSourcePathColumnAdded = true;
 
             try
             {
@@ -185,56 +185,54 @@ namespace ASC_PARSER
             string s;
 
             // An empty file gives a single empty header, and no data columns are then created.
-            string[] str = val.Split(_separators);
+            string[] fields = val.Split(_separators);
           
             List<string> lstHeaders = new List<string>();
-            getUniqueHeaders(str, ref lstHeaders);
+            getUniqueHeaders(fields, ref lstHeaders);
 
             // The positions of the header fields that name a column, in column order: a field
             // under an empty or repeated name, or past the last header, is left out of each line
             // below, so the other values stay under their own columns.
             List<int> headerFields = new List<int>();
-            for (int k = 0; k < str.Length; k++)
-                if (headerFields.Count < lstHeaders.Count && str[k].Trim('\r').Trim('"').Trim().ToLower() == lstHeaders[headerFields.Count])
+            for (int k = 0; k < fields.Length; k++)
+                if (headerFields.Count < lstHeaders.Count && fields[k].Trim('\r').Trim('"').Trim().ToLower() == lstHeaders[headerFields.Count])
                     headerFields.Add(k);
 
             if (!lstHeaders.Contains("sourcefilepath"))
                 dt.Columns.Add("sourcefilepath", typeof(string));
             else
-                bRenameAddedColumn = false;
+                bSourcePathColumnAdded = false;
 
-            foreach (string str1 in lstHeaders)
+            foreach (string header in lstHeaders)
             {
-                if (str1.Length != 0)
+                if (header.Length != 0)
                 {
                     if (columnTypes != null)
                     {
-                        if (columnTypes.ContainsKey(str1))
-                            dt.Columns.Add(str1, Type.GetType(columnTypes[str1]));
+                        if (columnTypes.ContainsKey(header))
+                            dt.Columns.Add(header, Type.GetType(columnTypes[header]));
                         else
-                            dt.Columns.Add(str1, typeof(string));
+                            dt.Columns.Add(header, typeof(string));
                     }
                     else
-                        dt.Columns.Add(str1, typeof(string));
+                        dt.Columns.Add(header, typeof(string));
                 }
             }    
 
             DataRow row;
             val = NextLineSimple(stream);
 
-            Int64 nbDataRows = 0;
-
             while (val != "")
             {
-                if (bRenameAddedColumn)
-                    start = 1;
+                if (bSourcePathColumnAdded)
+                    column = 1;
                 else
-                    start = 0;
+                    column = 0;
 
                 row = dt.NewRow();
                 row[0] = sLogFile;
-                str = val.Split(_separators);
-                str = headerFields.Where(k => k < str.Length).Select(k => str[k]).ToArray();
+                fields = val.Split(_separators);
+                fields = headerFields.Where(k => k < fields.Length).Select(k => fields[k]).ToArray();
 
                 // Under all-conditions mode a row stands until a range fails, so the unfiltered
                 // columns read before the filtered ones do not stop it.
@@ -243,9 +241,9 @@ namespace ASC_PARSER
                 else
                     bEvaluateRow = false;
 
-                foreach (string str1 in str)
+                foreach (string field in fields)
                 {
-                    s = str1.Trim('\r');
+                    s = field.Trim('\r');
                     // Fields that still contain a line break after trimming are skipped and do not
                     // advance the column index.
                     s = s.Trim('"');      
@@ -263,12 +261,12 @@ namespace ASC_PARSER
                     if (s.Length == 0)
                     {
                         // The bound check applies only to empty values.
-                        if (start < lstHeaders.Count)
-                            row[start] = DBNull.Value;
+                        if (column < lstHeaders.Count)
+                            row[column] = DBNull.Value;
                     }
                     else
                     {
-                        Type type = dt.Columns[start].DataType;                        
+                        Type type = dt.Columns[column].DataType;                        
 
                         if (type == typeof(double))
                         {
@@ -277,15 +275,15 @@ namespace ASC_PARSER
                             // The check and the store both use info. Values that do not parse
                             // become NaN instead of throwing.
                             if (double.TryParse(s, NumberStyles.Float | NumberStyles.AllowThousands, info, out tmpDouble))
-                                row[start] = Convert.ChangeType(s, type, info);
+                                row[column] = Convert.ChangeType(s, type, info);
                             else
-                                row[start] = Double.NaN;
+                                row[column] = Double.NaN;
                         }
                         else
-                            row[start] = Convert.ChangeType(s, type, info);
+                            row[column] = Convert.ChangeType(s, type, info);
 
 
-                        string colName = dt.Columns[start].ColumnName;
+                        string colName = dt.Columns[column].ColumnName;
                         if (rangesToImport.ContainsKey(colName))
                         {
                             foreach (StringRange range in rangesToImport[colName])
@@ -298,18 +296,18 @@ namespace ASC_PARSER
                                     // Convert.ToInt32 throws if a bound has no digits.
                                     if (range.Range1 != "" && range.Range2 != "")
                                     {
-                                        string str2, str3, str4, str5, str6, str7;
+                                        string range1Alpha, range1Digits, range2Alpha, range2Digits, valueAlpha, valueDigits;
 
-                                        Common.ExtractAlphaAndNumeric(range.Range1, out str2, out str3);
-                                        Common.ExtractAlphaAndNumeric(range.Range2, out str4, out str5);
+                                        Common.ExtractAlphaAndNumeric(range.Range1, out range1Alpha, out range1Digits);
+                                        Common.ExtractAlphaAndNumeric(range.Range2, out range2Alpha, out range2Digits);
 
-                                        Common.ExtractAlphaAndNumeric(Convert.ToString(row[start]), out str6, out str7);
+                                        Common.ExtractAlphaAndNumeric(Convert.ToString(row[column]), out valueAlpha, out valueDigits);
 
-                                        Int32 digits = Convert.ToInt32(str3);
-                                        Int32 digits2 = Convert.ToInt32(str5);
-                                        Int32 digits3;
+                                        Int32 lowerBound = Convert.ToInt32(range1Digits);
+                                        Int32 upperBound = Convert.ToInt32(range2Digits);
+                                        Int32 valueNumber;
 
-                                        if (Int32.TryParse(str7, out digits3) && digits3 >= digits && digits3 <= digits2)
+                                        if (Int32.TryParse(valueDigits, out valueNumber) && valueNumber >= lowerBound && valueNumber <= upperBound)
                                         {
                                             bEvaluateRow = true;
 
@@ -330,7 +328,7 @@ namespace ASC_PARSER
                                             }                                            
                                         }
                                     }
-                                    else if (Convert.ToString(row[start]) == range.Range1)
+                                    else if (Convert.ToString(row[column]) == range.Range1)
                                     {
                                         bEvaluateRow = true;
 
@@ -351,7 +349,7 @@ namespace ASC_PARSER
                                     // Both bounds are inclusive. A NaN cell fails every
                                     // comparison, so under any-condition mode it never turns the
                                     // row on.
-                                    if (Convert.ToDouble(row[start]) >= Convert.ToDouble(range.Range1) && Convert.ToDouble(row[start]) <= Convert.ToDouble(range.Range2))
+                                    if (Convert.ToDouble(row[column]) >= Convert.ToDouble(range.Range1) && Convert.ToDouble(row[column]) <= Convert.ToDouble(range.Range2))
                                     {
                                         bEvaluateRow = true;
 
@@ -370,7 +368,7 @@ namespace ASC_PARSER
                         }
                     }
 
-                    start++;
+                    column++;
 
                     // In all-conditions mode, the first failed column stops parsing the rest of
                     // the line.
@@ -381,7 +379,6 @@ namespace ASC_PARSER
                 if (bEvaluateRow)
                 {
                     dt.Rows.Add(row);
-                    nbDataRows++;
                 }
                 else
                 {
@@ -415,16 +412,16 @@ namespace ASC_PARSER
 
             // Every line-break character is skipped, so an empty line never reaches the callers,
             // which treat "" as the end of the data.
-            while ((i == 10) || (i == 13))
+            while ((i == '\n') || (i == '\r'))
                 i = stream.Read();
 
-            while ((i != 10) && (i != 13) && (i != -1))
+            while ((i != '\n') && (i != '\r') && (i != -1))
             {
-                if (i == 91)
-                    i = 34;
+                if (i == '[')
+                    i = '"';
 
-                if (i == 93)
-                    i = 34;
+                if (i == ']')
+                    i = '"';
 
                 // Concatenating one character at a time costs quadratic time on long lines.
                 s = s + (char)i;
@@ -442,10 +439,10 @@ namespace ASC_PARSER
             int i = stream.Read();
             string s = "";
 
-            while ((i == 10) || (i == 13))
+            while ((i == '\n') || (i == '\r'))
                 i = stream.Read();
 
-            while ((i != 10) && (i != 13) && (i != -1))
+            while ((i != '\n') && (i != '\r') && (i != -1))
             {
                 s = s + (char)i;
                 i = stream.Read();
@@ -473,12 +470,12 @@ namespace ASC_PARSER
 
             val = NextLine(stream);
             int column;
-            string[] str = val.Split(_separators);
+            string[] fields = val.Split(_separators);
 
             string s;
-            foreach (string str1 in str)
+            foreach (string field in fields)
             {
-                s = str1.Trim('"');
+                s = field.Trim('"');
                 s = s.Trim('\r');
                 // Duplicate header names throw, because DataTable column names must be unique
                 // without regard to case.
@@ -492,16 +489,16 @@ namespace ASC_PARSER
             {
                 column = 0;
                 row = dt.NewRow();
-                str = val.Split(_separators);
+                fields = val.Split(_separators);
 
-                string s1;
-                foreach (string str1 in str)
+                string value;
+                foreach (string field in fields)
                 {
-                    s1 = str1.Trim('"');
-                    s1 = s1.Trim('\r');
+                    value = field.Trim('"');
+                    value = value.Trim('\r');
 
                     if (column < dt.Columns.Count)
-                        row[column] = s1;
+                        row[column] = value;
                     column++;
                 }
                 dt.Rows.Add(row);
@@ -529,12 +526,12 @@ namespace ASC_PARSER
 
             val = NextLine(stream);
             
-            string[] str = val.Split(_separators);
+            string[] fields = val.Split(_separators);
 
             string s;
-            foreach (string str1 in str)
+            foreach (string field in fields)
             {
-                s = str1.Trim('"');
+                s = field.Trim('"');
                 s = s.Trim('\r');
                 s = s.ToLower();
 
@@ -553,9 +550,9 @@ namespace ASC_PARSER
         {
             string s;
             
-            foreach (string s1 in values)
+            foreach (string field in values)
             {
-                s = s1.Trim('\r');
+                s = field.Trim('\r');
                 s = s.Trim('"');
                 s = s.Trim();
                 s = s.ToLower();
