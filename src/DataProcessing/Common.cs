@@ -38,12 +38,10 @@ namespace DataProcessing
         /// </summary>
         public static Boolean mergeRows(ref List<DataSet> importedDataSets, ref List<string> criterias)
         {
-            string sel, order;
+            string order;
             DataRow[] rows;
             bool flag;
-            bool lastResult;
             Dictionary<string, string> lastValueDictionary;
-            Dictionary<string, List<string>> distinctValuesDictionary = new Dictionary<string, List<string>>();
             for (int i = 0; i < importedDataSets.Count; i++)
             {
                 // Removing the old table first lets this run again on the same sets. Without it,
@@ -58,9 +56,6 @@ namespace DataProcessing
                 DataTable stripedTable = importedDataSets[i].Tables["Data"].Clone();
                 stripedTable.TableName = "MergedData";
 
-                distinctValuesDictionary.Clear();
-
-                sel = null;
                 order = null;
                 lastValueDictionary = new Dictionary<string, string>();
                 // Builds the sort, for example "Run, Sample ASC". "ASC" is added once, after the
@@ -80,7 +75,7 @@ namespace DataProcessing
                 // the merge stops.
                 try
                 {
-                    rows = importedDataSets[i].Tables["Data"].Select(sel, order, DataViewRowState.CurrentRows);
+                    rows = importedDataSets[i].Tables["Data"].Select(null, order, DataViewRowState.CurrentRows);
                 }
                 catch (Exception ex)
                 {
@@ -344,8 +339,8 @@ namespace DataProcessing
         {
             targetTableName = getSubTotalTargetTableFromSourceTable(subTotal._table);
 
-            eventInterface.RowSelectionEvent += new onRowSelection(rowSelectionMethod);
-            eventInterface.EndRowSelectionEvent += new onEndRowSelection(endRowSelectionMethod);
+            eventInterface.RowSelectionEvent += rowSelectionMethod;
+            eventInterface.EndRowSelectionEvent += endRowSelectionMethod;
 
             string expression = subTotal._expression;
             // The text before the first '(' is passed to selectData as args[3]. The row handler
@@ -545,9 +540,8 @@ namespace DataProcessing
                                 if (selectedRows.LongLength == 0) continue;
                                 rowSelectionMethod.Invoke(sender, ref finalDataSet, fiveUplets[i], accumulateFilter, accumulateFilterValues, ref selectedRows, args);
                             }
-                            catch (Exception ex)
+                            catch (Exception)
                             {
-                                string message = ex.Message;
                             }
                         }
                     }
@@ -1087,9 +1081,7 @@ namespace DataProcessing
             // "2". The axis settings below are applied to it.
             if (chartDefinition.SplitSeries)
             {
-                int nbChartArea = chart.ChartAreas.Count;
-                ChartArea area = new ChartArea(nbChartArea.ToString());
-                area.Name = chart.ChartAreas.Count.ToString();
+                ChartArea area = new ChartArea(chart.ChartAreas.Count.ToString());
                 chart.ChartAreas.Add(area);
                 
                 chartDefinition.ChartAreaName = area.Name;
@@ -1306,9 +1298,7 @@ namespace DataProcessing
 
             if (chartSettings.SplitSeries)
             {
-                int nbChartArea = chart.ChartAreas.Count;
-                ChartArea area = new ChartArea(nbChartArea.ToString());
-                area.Name = chart.ChartAreas.Count.ToString();
+                ChartArea area = new ChartArea(chart.ChartAreas.Count.ToString());
                 chart.ChartAreas.Add(area);
 
                 chart.Series[currentSerieName].ChartArea = area.Name;
