@@ -40,7 +40,7 @@ namespace DataProcessing
         {
             string order;
             DataRow[] rows;
-            bool flag;
+            bool sameRun;
             Dictionary<string, string> lastValueDictionary;
             for (int i = 0; i < importedDataSets.Count; i++)
             {
@@ -53,8 +53,8 @@ namespace DataProcessing
 
                 // Clone copies the schema only, so the merged table starts empty but has the same
                 // columns and types as "Data".
-                DataTable stripedTable = importedDataSets[i].Tables["Data"].Clone();
-                stripedTable.TableName = "MergedData";
+                DataTable mergedTable = importedDataSets[i].Tables["Data"].Clone();
+                mergedTable.TableName = "MergedData";
 
                 order = null;
                 lastValueDictionary = new Dictionary<string, string>();
@@ -91,21 +91,21 @@ namespace DataProcessing
                     lastValueDictionary[critere] = rows[0][critere].ToString();
                 }
 
-                DataRow mergedRow = stripedTable.NewRow();
-                foreach (DataColumn col in stripedTable.Columns) { mergedRow[col.ColumnName] = rows[0][col.ColumnName]; }
+                DataRow mergedRow = mergedTable.NewRow();
+                foreach (DataColumn col in mergedTable.Columns) { mergedRow[col.ColumnName] = rows[0][col.ColumnName]; }
 
                 for (long k = 1; k < rows.Length; k++)
                 {
-                    flag = true;
+                    sameRun = true;
                     // The values are compared as strings, so 1 and "1" match, and so do a null and
                     // an empty value.
-                    foreach (var critere in lastValueDictionary.Keys) { if (lastValueDictionary[critere] != rows[k][critere].ToString()) { flag = false; break; } }
+                    foreach (var critere in lastValueDictionary.Keys) { if (lastValueDictionary[critere] != rows[k][critere].ToString()) { sameRun = false; break; } }
                     // With no criteria the match is forced off, so every row is kept as its own
                     // merged row.
-                    if (lastValueDictionary.Keys.Count == 0) { flag = false; }
-                    if (flag)
+                    if (lastValueDictionary.Keys.Count == 0) { sameRun = false; }
+                    if (sameRun)
                     {
-                        foreach (DataColumn col in stripedTable.Columns)
+                        foreach (DataColumn col in mergedTable.Columns)
                         {
                             // Null cells keep the value from earlier rows. For example, a run with
                             // A = 5 then A = null, B = 2 gives A = 5, B = 2.
@@ -119,18 +119,18 @@ namespace DataProcessing
                     {
                         // The run has ended: the finished row is stored and a new run starts from
                         // row k.
-                        stripedTable.Rows.Add(mergedRow);
+                        mergedTable.Rows.Add(mergedRow);
 
-                        mergedRow = stripedTable.NewRow();
-                        foreach (DataColumn col in stripedTable.Columns) { mergedRow[col.ColumnName] = rows[k][col.ColumnName]; }
+                        mergedRow = mergedTable.NewRow();
+                        foreach (DataColumn col in mergedTable.Columns) { mergedRow[col.ColumnName] = rows[k][col.ColumnName]; }
 
                         foreach (string critere in criterias) { lastValueDictionary[critere] = rows[k][critere].ToString(); }
                     }
                 }
                 // The last run is never closed inside the loop, so it is stored here.
-                stripedTable.Rows.Add(mergedRow);
+                mergedTable.Rows.Add(mergedRow);
 
-                importedDataSets[i].Tables.Add(stripedTable);
+                importedDataSets[i].Tables.Add(mergedTable);
             }
             return true;
         }
@@ -345,12 +345,12 @@ namespace DataProcessing
             string expression = subTotal._expression;
             // The text before the first '(' is passed to selectData as args[3]. The row handler
             // switches on it, for example "SUM" or "ACCUMULATE".
-            string targetColumn = expression.Substring(0, expression.IndexOf("("));
+            string method = expression.Substring(0, expression.IndexOf("("));
 
             // The text between the last '(' and "grouped" is passed as args[2], the
             // comma-separated value columns.
-            string groupsMethod = expression.Substring(expression.LastIndexOf("(") + 1, expression.LastIndexOf("grouped")- expression.LastIndexOf("(") - 1);
-            groupsMethod = groupsMethod.Trim();
+            string valueColumns = expression.Substring(expression.LastIndexOf("(") + 1, expression.LastIndexOf("grouped")- expression.LastIndexOf("(") - 1);
+            valueColumns = valueColumns.Trim();
 
             string groupByCriterias = expression.Substring(expression.LastIndexOf("grouped by") + 10, expression.LastIndexOf('[') - expression.LastIndexOf("grouped by") - 11);
 
@@ -373,7 +373,7 @@ namespace DataProcessing
 
             // The args order is name, target table, value columns, method. The row handler reads
             // args[0] to args[3] by this position.
-            selectData(sender, ref finalDataSet, finalDataSet.Tables[subTotal._table], filter1, filter2, filter3, filter4, filter5, rowSelectionMethod, endRowSelectionMethod, subTotal._name, targetTableName, groupsMethod, targetColumn);
+            selectData(sender, ref finalDataSet, finalDataSet.Tables[subTotal._table], filter1, filter2, filter3, filter4, filter5, rowSelectionMethod, endRowSelectionMethod, subTotal._name, targetTableName, valueColumns, method);
 
             // Detaching after the call stops a later addSubTotal from running these handlers a
             // second time through the same eventInterface.
@@ -597,15 +597,15 @@ namespace DataProcessing
         public static string getSubTotalTargetTableFromSourceTable(string sourceTableName)
         {
             string retVar = "SubTotals";
-            int valor = 1;
+            int tableNumber = 1;
             if (sourceTableName.Contains("SubTotals"))
             {
                 string stringIndex = sourceTableName.Substring("SubTotals".Length);
                 if (stringIndex.Length != 0)
                 {
-                    valor = Convert.ToInt32(stringIndex);
-                    valor++;
-                    retVar = "SubTotals" + valor.ToString();
+                    tableNumber = Convert.ToInt32(stringIndex);
+                    tableNumber++;
+                    retVar = "SubTotals" + tableNumber.ToString();
                 }
             }
             else { retVar = "SubTotals1"; }
@@ -1191,8 +1191,8 @@ namespace DataProcessing
         /// </summary>
         private static void plotSerie(Chart chart, ListView statisticListView, DataTable sourceDataTable, ChartSettings chartSettings, string currentValue1, string currentValue2, string currentValue3, string currentValue4, string currentValue5, int accuracyInDigits, int confidenceInterval)
         {
-            string groupByFilter = chartSettings.Group1;
-            string errorBarGroupByFilter = chartSettings.ErrorBarGroup;
+            string sortOrder = chartSettings.Group1;
+            string errorBarSortOrder = chartSettings.ErrorBarGroup;
 
             string seriesName = currentValue1;
             // A value with a backslash is treated as a file path, and only its file name goes into
@@ -1202,7 +1202,7 @@ namespace DataProcessing
             {
                 seriesName = Path.GetFileName(currentValue1);
             }
-            string selectedGroup1 = chartSettings.Group1 + " = '" + currentValue1.Replace("'", "''") + "'";
+            string selection = chartSettings.Group1 + " = '" + currentValue1.Replace("'", "''") + "'";
             string errorBarSelection = "";
             if (chartSettings.ChartType == SeriesChartType.ErrorBar)
             {
@@ -1214,50 +1214,50 @@ namespace DataProcessing
 
             if (currentValue2 != "")
             {
-                groupByFilter += "," + chartSettings.Group2;
-                errorBarGroupByFilter += "," + chartSettings.Group2;
+                sortOrder += "," + chartSettings.Group2;
+                errorBarSortOrder += "," + chartSettings.Group2;
                 if (currentValue2.Contains('\\'))
                 {
                     seriesName += "-" + Path.GetFileName(currentValue2);
                 }
                 else { seriesName += "-" + currentValue2; }
-                selectedGroup1 += " AND " + chartSettings.Group2 + " = '" + currentValue2.Replace("'", "''") + "'";
+                selection += " AND " + chartSettings.Group2 + " = '" + currentValue2.Replace("'", "''") + "'";
                 errorBarSelection += " AND " + chartSettings.Group2 + " = '" + currentValue2.Replace("'", "''") + "'";
 
                 if (currentValue3 != "")
                 {
-                    groupByFilter += "," + chartSettings.Group3;
-                    errorBarGroupByFilter += "," + chartSettings.Group3;
+                    sortOrder += "," + chartSettings.Group3;
+                    errorBarSortOrder += "," + chartSettings.Group3;
                     if (currentValue3.Contains('\\'))
                     {
                         seriesName += "-" + Path.GetFileName(currentValue3);
                     }
                     else { seriesName += "-" + currentValue3; }
-                    selectedGroup1 += " AND " + chartSettings.Group3 + " = '" + currentValue3.Replace("'", "''") + "'";
+                    selection += " AND " + chartSettings.Group3 + " = '" + currentValue3.Replace("'", "''") + "'";
                     errorBarSelection += " AND " + chartSettings.Group3 + " = '" + currentValue3.Replace("'", "''") + "'";
 
                     if (currentValue4 != "")
                     {
-                        groupByFilter += "," + chartSettings.Group4;
-                        errorBarGroupByFilter += "," + chartSettings.Group4;
+                        sortOrder += "," + chartSettings.Group4;
+                        errorBarSortOrder += "," + chartSettings.Group4;
                         if (currentValue4.Contains('\\'))
                         {
                             seriesName += "-" + Path.GetFileName(currentValue4);
                         }
                         else { seriesName += "-" + currentValue4; }
-                        selectedGroup1 += " AND " + chartSettings.Group4 + " = '" + currentValue4.Replace("'", "''") + "'";
+                        selection += " AND " + chartSettings.Group4 + " = '" + currentValue4.Replace("'", "''") + "'";
                         errorBarSelection += " AND " + chartSettings.Group4 + " = '" + currentValue4.Replace("'", "''") + "'";
 
                         if (currentValue5 != "")
                         {
-                            groupByFilter += "," + chartSettings.Group5;
-                            errorBarGroupByFilter += "," + chartSettings.Group5;
+                            sortOrder += "," + chartSettings.Group5;
+                            errorBarSortOrder += "," + chartSettings.Group5;
                             if (currentValue5.Contains('\\'))
                             {
                                 seriesName += "-" + Path.GetFileName(currentValue5);
                             }
                             else { seriesName += "-" + currentValue5; }
-                            selectedGroup1 += " AND " + chartSettings.Group5 + " = '" + currentValue5.Replace("'", "''") + "'";
+                            selection += " AND " + chartSettings.Group5 + " = '" + currentValue5.Replace("'", "''") + "'";
                             errorBarSelection += " AND " + chartSettings.Group5 + " = '" + currentValue5.Replace("'", "''") + "'";
                         }
                     }
@@ -1265,30 +1265,30 @@ namespace DataProcessing
             }
 
             // X is appended as the last sort key unless it is already one of the group columns.
-            if (!groupByFilter.Split(',').Contains(chartSettings.XValues))
+            if (!sortOrder.Split(',').Contains(chartSettings.XValues))
             {
-                groupByFilter += "," + chartSettings.XValues;
+                sortOrder += "," + chartSettings.XValues;
             }
-            groupByFilter += " ASC";
+            sortOrder += " ASC";
 
             if (chartSettings.ChartType == SeriesChartType.ErrorBar)
             {
-                if (!errorBarGroupByFilter.Split(',').Contains(chartSettings.XValues))
+                if (!errorBarSortOrder.Split(',').Contains(chartSettings.XValues))
                 {
-                    errorBarGroupByFilter += "," + chartSettings.XValues;
+                    errorBarSortOrder += "," + chartSettings.XValues;
                 }
-                errorBarGroupByFilter += " ASC";
+                errorBarSortOrder += " ASC";
             }
 
             // The sort makes X run in order inside the series. The error bar select uses the same
             // ordering, so its rows can be paired by index.
-            DataRow[] rows = sourceDataTable.Select(selectedGroup1, groupByFilter, DataViewRowState.CurrentRows);
+            DataRow[] rows = sourceDataTable.Select(selection, sortOrder, DataViewRowState.CurrentRows);
             if (rows.Length == 0) return;
 
             DataRow[] errorBarRows = null;
             if (chartSettings.ChartType == SeriesChartType.ErrorBar)
             {
-                errorBarRows = sourceDataTable.Select(errorBarSelection, errorBarGroupByFilter, DataViewRowState.CurrentRows);
+                errorBarRows = sourceDataTable.Select(errorBarSelection, errorBarSortOrder, DataViewRowState.CurrentRows);
             }
 
             string currentSerieName = chartSettings.DataToPlot + "-" + seriesName;
@@ -1372,10 +1372,10 @@ namespace DataProcessing
                 {
                     if (!(sourceDataTable.Columns[chartSettings.XValues].DataType == typeof(string)) || chartSettings.SelectedXValues == null || chartSettings.SelectedXValues.Contains("Any value") || chartSettings.SelectedXValues.Contains(row[chartSettings.XValues].ToString()))
                     {
-                        string erroBarData = row[chartSettings.DataToPlot].ToString();
+                        string errorBarData = row[chartSettings.DataToPlot].ToString();
                         // The error bar rows need a count at least equal to the points kept,
                         // because they are read by the same index i below.
-                        errorBarValues[nbRows] = Convert.ToDouble(erroBarData);
+                        errorBarValues[nbRows] = Convert.ToDouble(errorBarData);
                         nbRows++;
                     }
                 }
