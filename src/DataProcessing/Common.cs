@@ -389,8 +389,6 @@ namespace DataProcessing
         /// </summary>
         public static Boolean selectData(object sender, ref DataSet finalDataSet, DataTable sourceDT, string filter1, string filter2, string filter3, string filter4, string filter5, onRowSelection rowSelectionMethod, onEndRowSelection endRowSelectionMethod, params object[] args)
         {
-            string temp;
-
             if (filter1 != null && filter1 != "")
             {
                 if (sourceDT != null)
@@ -465,7 +463,6 @@ namespace DataProcessing
                         // them by index.
                         List<string> selections = new List<string>();
                         List<FiveUplet> fiveUplets = new List<FiveUplet>();
-                        temp = "";
                         foreach (string value1 in filter1Values)
                         {
                             if (filter2Values.Count != 0)
@@ -487,31 +484,27 @@ namespace DataProcessing
                                                             // Values are wrapped in single quotes for
                                                             // DataTable.Select, so a quote inside a value
                                                             // is doubled.
-                                                            temp = filter1 + " = '" + value1.Replace("'", "''") + "' AND " + filter2 + " = '" + value2.Replace("'", "''") + "' AND " + filter3 + " = '" + value3.Replace("'", "''") + "' AND " + filter4 + " = '" + value4.Replace("'", "''") + "' AND " + filter5 + " = '" + value5.Replace("'", "''") + "'";
-                                                            selections.Add(temp);
+                                                            selections.Add(filter1 + " = '" + value1.Replace("'", "''") + "' AND " + filter2 + " = '" + value2.Replace("'", "''") + "' AND " + filter3 + " = '" + value3.Replace("'", "''") + "' AND " + filter4 + " = '" + value4.Replace("'", "''") + "' AND " + filter5 + " = '" + value5.Replace("'", "''") + "'");
                                                             fiveUplets.Add(new FiveUplet(filter1, filter2, filter3, filter4, filter5, value1, value2, value3, value4, value5));
                                                         }
                                                     }
                                                     else
                                                     {
-                                                        temp = filter1 + " = '" + value1.Replace("'", "''") + "' AND " + filter2 + " = '" + value2.Replace("'", "''") + "' AND " + filter3 + " = '" + value3.Replace("'", "''") + "' AND " + filter4 + " = '" + value4.Replace("'", "''") + "'";
-                                                        selections.Add(temp);
+                                                        selections.Add(filter1 + " = '" + value1.Replace("'", "''") + "' AND " + filter2 + " = '" + value2.Replace("'", "''") + "' AND " + filter3 + " = '" + value3.Replace("'", "''") + "' AND " + filter4 + " = '" + value4.Replace("'", "''") + "'");
                                                         fiveUplets.Add(new FiveUplet(filter1, filter2, filter3, filter4, "", value1, value2, value3, value4, ""));
                                                     }
                                                 }
                                             }
                                             else
                                             {
-                                                temp = filter1 + " = '" + value1.Replace("'", "''") + "' AND " + filter2 + " = '" + value2.Replace("'", "''") + "' AND " + filter3 + " = '" + value3.Replace("'", "''") + "'";
-                                                selections.Add(temp);
+                                                selections.Add(filter1 + " = '" + value1.Replace("'", "''") + "' AND " + filter2 + " = '" + value2.Replace("'", "''") + "' AND " + filter3 + " = '" + value3.Replace("'", "''") + "'");
                                                 fiveUplets.Add(new FiveUplet(filter1, filter2, filter3, "", "", value1, value2, value3, "", ""));
                                             }
                                         }
                                     }
                                     else
                                     {
-                                        temp = filter1 + " = '" + value1.Replace("'", "''") + "' AND " + filter2 + " = '" + value2.Replace("'", "''") + "'";
-                                        selections.Add(temp);
+                                        selections.Add(filter1 + " = '" + value1.Replace("'", "''") + "' AND " + filter2 + " = '" + value2.Replace("'", "''") + "'");
                                         // Unused levels get "" names and values.
                                         // subTotalsRowSelectionEvent skips any level with an empty
                                         // name.
@@ -521,8 +514,7 @@ namespace DataProcessing
                             }
                             else
                             {
-                                temp = filter1 + " = '" + value1.Replace("'", "''") + "'";
-                                selections.Add(temp);
+                                selections.Add(filter1 + " = '" + value1.Replace("'", "''") + "'");
                                 fiveUplets.Add(new FiveUplet(filter1, "", "", "", "", value1, "", "", "", ""));
                             }
                         }
@@ -530,13 +522,11 @@ namespace DataProcessing
                         for (int i = 0; i < selections.Count; i++)
                         {
                             DataRow[] selectedRows;
-                            temp = selections[i];
-                            string order = null;
                             // A failure in Select or in the handler is caught per group, so the
                             // other groups still run. A group that fails adds no row.
                             try
                             {
-                                selectedRows = sourceDT.Select(temp, order, DataViewRowState.CurrentRows);
+                                selectedRows = sourceDT.Select(selections[i], null, DataViewRowState.CurrentRows);
                                 if (selectedRows.LongLength == 0) continue;
                                 rowSelectionMethod.Invoke(sender, ref finalDataSet, fiveUplets[i], accumulateFilter, accumulateFilterValues, ref selectedRows, args);
                             }
