@@ -188,15 +188,11 @@ namespace ASC_PARSER
             string[] fields = val.Split(_separators);
           
             List<string> lstHeaders = new List<string>();
-            getUniqueHeaders(fields, ref lstHeaders);
-
             // The positions of the header fields that name a column, in column order: a field
             // under an empty or repeated name, or past the last header, is left out of each line
             // below, so the other values stay under their own columns.
             List<int> headerFields = new List<int>();
-            for (int k = 0; k < fields.Length; k++)
-                if (headerFields.Count < lstHeaders.Count && fields[k].Trim('\r').Trim('"').Trim().ToLower() == lstHeaders[headerFields.Count])
-                    headerFields.Add(k);
+            getUniqueHeaders(fields, ref lstHeaders, headerFields);
 
             if (!lstHeaders.Contains("sourcefilepath"))
                 dt.Columns.Add("sourcefilepath", typeof(string));
@@ -544,11 +540,13 @@ namespace ASC_PARSER
 
         /// <summary>
         /// Empty and repeated names are dropped here, so callers that place row values by position
-        /// must leave out the fields under those names.
+        /// must leave out the fields under those names: positions gets the index of each field
+        /// whose name is kept.
         /// </summary>
-        private void getUniqueHeaders(string[] values, ref List<string> uniqueHeaders)
+        private void getUniqueHeaders(string[] values, ref List<string> uniqueHeaders, List<int> positions)
         {
             string s;
+            int position = 0;
             
             foreach (string field in values)
             {
@@ -558,7 +556,11 @@ namespace ASC_PARSER
                 s = s.ToLower();
 
                 if((s.Length != 0) && !uniqueHeaders.Contains(s))
+                {
                     uniqueHeaders.Add(s);
+                    positions.Add(position);
+                }
+                position++;
             }
         }
     }
