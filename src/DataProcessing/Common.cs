@@ -281,13 +281,13 @@ namespace DataProcessing
             {
                 if (ns._table == sourceTableName)
                 {
-                    string ex = ns._expression;
+                    string expression = ns._expression;
 
                     // Takes the text between "grouped by" and the '[' and splits it on commas.
                     // Only the first five names are used. With the example this gives "Region" and
                     // "Year". An expression without '[' makes the length negative, and Substring
                     // throws.
-                    string groupByCriterias = ex.Substring(ex.LastIndexOf("grouped by") + 10, ex.LastIndexOf('[') - ex.LastIndexOf(" grouped by") - 11);
+                    string groupByCriterias = expression.Substring(expression.LastIndexOf("grouped by") + 10, expression.LastIndexOf('[') - expression.LastIndexOf(" grouped by") - 11);
                     string[] groupByCriteriasSplit = groupByCriterias.Split(',');
 
                     string filter1 = groupByCriteriasSplit[0].Trim();
@@ -310,14 +310,14 @@ namespace DataProcessing
 
                     // Takes the text between the last '(' and "grouped by", which is the list of
                     // value columns. With the example this gives "Price" and "Qty".
-                    string[] set2Headers_splitted = ex.Substring(ex.LastIndexOf("(") + 1, ex.LastIndexOf("grouped by") - ex.LastIndexOf("(") - 1).Split(',');
+                    string[] valueColumns = expression.Substring(expression.LastIndexOf("(") + 1, expression.LastIndexOf("grouped by") - expression.LastIndexOf("(") - 1).Split(',');
 
-                    for (int i = 0; i < set2Headers_splitted.Length; i++)
+                    for (int i = 0; i < valueColumns.Length; i++)
                     {
-                        set2Headers_splitted[i] = set2Headers_splitted[i].Trim();
+                        valueColumns[i] = valueColumns[i].Trim();
                     }
 
-                    foreach (string item in set2Headers_splitted)
+                    foreach (string item in valueColumns)
                     {
                         if (!set2Headers.Contains(item)) set2Headers.Add(item);
                     }
@@ -1014,9 +1014,9 @@ namespace DataProcessing
                 // For example, with n = 8 and q = 1, the position is 0.25 * 7 + 1 = 2.75. That
                 // gives a = 2 and termB = 0.75, so the result is sorted[1] + 0.75 * (sorted[2] -
                 // sorted[1]). With n >= 4, a stays at most n - 1, so sorted[a] is within range.
-                double sum = quartileNumber / 4.0 * (rows.LongLength - 1) + 1;
-                int a = (int)sum;
-                double termB = sum - a;
+                double position = quartileNumber / 4.0 * (rows.LongLength - 1) + 1;
+                int a = (int)position;
+                double termB = position - a;
                 for (int j = 0; j < subTotalsColumns.Length; j++)
                 {
                     string column = subTotalsColumns[j];
